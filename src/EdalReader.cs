@@ -35,9 +35,9 @@ namespace BrukerServiceCommon
                 analysisPath = Path.GetDirectoryName(analysisFile.FullName);
 
             this.expectedMsDataType = expectedMsDataType;
-            // Creates the COM object by class id, so the vendor library must be registered or this
-            // throws.
-            analysis = (EDAL.MSAnalysis)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("012A4BEB-99EC-4A65-A4AF-7D09A20B5034")));
+            // Creates the COM object by class id; where there is no COM the class id gives no type
+            // and the stand-in in stubs/EDAL is created instead.
+            analysis = (EDAL.MSAnalysis)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("012A4BEB-99EC-4A65-A4AF-7D09A20B5034")) ?? typeof(EDAL.MSAnalysisClass));
 
             analysis.Open(analysisPath);
             spectra = analysis.MSSpectrumCollection;
@@ -58,7 +58,7 @@ namespace BrukerServiceCommon
             while (nextRetainedScan == null && ++currentScanNumber <= spectra.Count)
             {
                 var scan = ReadCurrentScan();
-                nextRetainedScan = scan.Masses.Length > 0 ? scan : null;
+                nextRetainedScan = scan.Masses[0].Length > 0 ? scan : null;
             }
 
             Current = nextRetainedScan;

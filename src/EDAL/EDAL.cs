@@ -77,6 +77,13 @@ namespace EDAL
     }
 
     [ComImport]
+    [Guid("C2DA5F65-B1C7-4BB8-BFA9-4C422DDCD2F7")]
+    [TypeIdentifier]
+    public interface MSSpectrumCollection : IMSSpectrumCollection
+    {
+    }
+
+    [ComImport]
     [Guid("401AFF6A-C542-4B50-8723-58C14BBABE06")]
     [TypeIdentifier]
     public interface IMSAnalysis
@@ -87,5 +94,12 @@ namespace EDAL
         [DispId(2)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void Open([MarshalAs(UnmanagedType.BStr), In] string DataFilePath);
+    }
+
+    [ComImport]
+    [Guid("401AFF6A-C542-4B50-8723-58C14BBABE06")]
+    [TypeIdentifier]
+    public interface MSAnalysis : IMSAnalysis
+    {
     }
 }

@@ -1,0 +1,12 @@
+namespace BrukerService
+{
+    using BrukerServiceCommon;
+
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            ServiceRunner.Run(args, false);
+        }
+    }
+}
