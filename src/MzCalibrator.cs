@@ -59,9 +59,9 @@ namespace BrukerServiceCommon
                 return Double.NaN;
 
             // Compares the measured isotope spacing with the expected one; the scan is rejected
-            // when the isotope peak sits more than a tenth of the window closer than expected.
+            // when the isotope peak sits more than a tenth of the window closer or further.
             var dMz = calibrantPeak.MZ - isotopePeak.MZ + qHPlus / calibrantCharge;
-            if (dMz > MzWindow / 10)
+            if (Math.Abs(dMz) > MzWindow / 10)
                 return Double.NaN;
 
             // The error is positive when the measured peak reads low, matching the addition in
@@ -99,7 +99,7 @@ namespace BrukerServiceCommon
             var maxEdgeIndex = FindPeakEdgeIndex(maxIndex, intensities, +1);
 
             var builder = new PeakModelBuilder();
-            for (var j = minIndex; j < maxEdgeIndex; j++)
+            for (var j = minIndex; j <= maxEdgeIndex; j++)
                 builder.Add(new LcmsSample(masses[j], intensities[j]), false);
 
             // A one-point peak has no width to model.
@@ -113,9 +113,8 @@ namespace BrukerServiceCommon
         static int FindPeakEdgeIndex(int startIndex, float[] intensities, int delta)
         {
             var previousIndex = startIndex;
-            // The loop stops before index 0, so the first sample is never included as an edge.
             for (var nextIndex = startIndex + delta;
-                nextIndex > 0 && nextIndex < intensities.Length && intensities[nextIndex] < intensities[previousIndex];
+                nextIndex >= 0 && nextIndex < intensities.Length && intensities[nextIndex] < intensities[previousIndex];
                 previousIndex = nextIndex, nextIndex += delta)
             { }
 

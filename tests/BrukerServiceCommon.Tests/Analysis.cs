@@ -13,7 +13,7 @@ namespace BrukerServiceCommon.Tests
     /// </summary>
     static class Analysis
     {
-        public const double ProfileSkew = 0.03 / 23;
+        public const double ProfileSkew = 0.05 / 24;
 
         /// <summary>
         /// One line a spectrum: retention time, stage, polarity, isolation m/z, line peaks,
@@ -28,15 +28,15 @@ namespace BrukerServiceCommon.Tests
         }
 
         /// <summary>
-        /// Line peaks of intensity 10 at each m/z, or profile peaks of five points 0.01 apart with
-        /// the apex at each m/z, zero at both ends and skewed, so that their intensity-weighted
-        /// mean lies ProfileSkew above the apex.
+        /// Line peaks of intensity 10 at each m/z, or profile peaks of six points 0.01 apart with
+        /// the apex at each m/z, zero at the left end and a flat tail at the right, skewed so that
+        /// the intensity-weighted mean up to the tail's first point lies ProfileSkew above the apex.
         /// </summary>
         public static string Peaks(bool profile, params double[] mzs)
         {
-            var intensities = profile ? new[] { 0, 5, 10, 8, 0 } : new[] { 10 };
+            var intensities = profile ? new[] { 0, 5, 10, 8, 1, 1 } : new[] { 10 };
             return String.Join(" ", mzs.SelectMany(mz => intensities.Select((intensity, i) =>
-                String.Format(CultureInfo.InvariantCulture, "{0}:{1}", mz + 0.01 * (i - intensities.Length / 2), intensity))));
+                String.Format(CultureInfo.InvariantCulture, "{0}:{1}", mz + 0.01 * (i - Array.IndexOf(intensities, 10)), intensity))));
         }
 
         /// <summary>
