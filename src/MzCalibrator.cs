@@ -50,17 +50,17 @@ namespace BrukerServiceCommon
 
         double CalibrantError(double calibrantMz, int calibrantCharge, float[] masses, float[] intensities, ProfiledOrCentroided indicatedDataType)
         {
-            // This is the isotope mass spacing; divided by the charge it gives the m/z step to the
-            // next isotope peak.
-            const double qHPlus = 1.0033548378;
+            // Divided by the charge, the isotope mass spacing gives the m/z step to the next isotope
+            // peak.
+            const double isotopeMassSpacing = 1.0033548378;
             var calibrantPeak = CreatePeak(calibrantMz, masses, intensities, indicatedDataType);
-            var isotopePeak = CreatePeak(calibrantMz + qHPlus / calibrantCharge, masses, intensities, indicatedDataType);
+            var isotopePeak = CreatePeak(calibrantMz + isotopeMassSpacing / calibrantCharge, masses, intensities, indicatedDataType);
             if (isotopePeak == null || calibrantPeak == null || calibrantPeak.Intensity < IntensityCutoff)
                 return Double.NaN;
 
             // Compares the measured isotope spacing with the expected one; the scan is rejected
             // when the isotope peak sits more than a tenth of the window closer or further.
-            var dMz = calibrantPeak.MZ - isotopePeak.MZ + qHPlus / calibrantCharge;
+            var dMz = calibrantPeak.MZ - isotopePeak.MZ + isotopeMassSpacing / calibrantCharge;
             if (Math.Abs(dMz) > MzWindow / 10)
                 return Double.NaN;
 
@@ -69,9 +69,9 @@ namespace BrukerServiceCommon
             return calibrantMz - calibrantPeak.MZ;
         }
 
-        PeakPoint CreatePeak(double calibrantMz, float[] masses, float[] intensities, ProfiledOrCentroided indicatedScanType)
+        PeakPoint CreatePeak(double calibrantMz, float[] masses, float[] intensities, ProfiledOrCentroided indicatedDataType)
         {
-            switch (indicatedScanType)
+            switch (indicatedDataType)
             {
                 case ProfiledOrCentroided.Profiled: return CreateProfiledPeak(calibrantMz, masses, intensities);
                 case ProfiledOrCentroided.Centroided: return CreateCentroidedPeak(calibrantMz, masses, intensities);
