@@ -100,15 +100,15 @@ namespace BrukerServiceCommon
             var precursorMz = ReadPrecursorMz(spectrum);
             var polarity = ReadPolarity(spectrum);
 
-            var profileIntensities = ReadSpectrum(spectrum, expectedMsDataType);
+            var spectrumValues = ReadSpectrum(spectrum, expectedMsDataType);
 
             // An MSn scan with no profile points falls back to line data; IndicatedDataType then
             // reports Centroided so the calibrator picks the matching peak model.
-            if (expectedMsDataType == ProfiledOrCentroided.Profiled && !Double.IsNaN(precursorMz) && profileIntensities.Item1.Length == 0)
+            if (expectedMsDataType == ProfiledOrCentroided.Profiled && !Double.IsNaN(precursorMz) && spectrumValues.Item1.Length == 0)
             {
-                var centroidIntensities = ReadSpectrum(spectrum, ProfiledOrCentroided.Centroided);
-                if (centroidIntensities.Item1.Length != 0)
-                    profileIntensities = centroidIntensities;
+                var centroidValues = ReadSpectrum(spectrum, ProfiledOrCentroided.Centroided);
+                if (centroidValues.Item1.Length != 0)
+                    spectrumValues = centroidValues;
             }
 
             var currentScan = new RemoteSideScanData();
@@ -118,12 +118,12 @@ namespace BrukerServiceCommon
                 RetentionTime = rt,
                 IonizationPolarity = polarity,
                 PrecursorMz = precursorMz,
-                IndicatedDataType = profileIntensities.Item3,
+                IndicatedDataType = spectrumValues.Item3,
                 PercentComplete = (int)Math.Round(currentScanNumber * 100.0 / spectra.Count),
             };
 
-            currentScan.Masses = new[] { profileIntensities.Item1 };
-            currentScan.Intensities = new[] { profileIntensities.Item2 };
+            currentScan.Masses = new[] { spectrumValues.Item1 };
+            currentScan.Intensities = new[] { spectrumValues.Item2 };
             return currentScan;
         }
 
@@ -157,10 +157,10 @@ namespace BrukerServiceCommon
             var spectrumType = dataType == ProfiledOrCentroided.Profiled ? EDAL.SpectrumTypes.SpectrumType_Profile : EDAL.SpectrumTypes.SpectrumType_Line;
             object pMassesOut;
             object pIntensitiesOut;
-            var maximum = spectrum.GetMassIntensityValues(spectrumType, out pMassesOut, out pIntensitiesOut);
+            var pointCount = spectrum.GetMassIntensityValues(spectrumType, out pMassesOut, out pIntensitiesOut);
             var pMasses = new double[0];
             var pIntensities = new double[0];
-            if (maximum > 0)
+            if (pointCount > 0)
             {
                 pMasses = (double[])pMassesOut;
                 pIntensities = (double[])pIntensitiesOut;
