@@ -33,17 +33,17 @@ namespace BrukerServiceCommon
                 {
                     Console.WriteLine("----------------------------");
 
-                    Compare("Scannumber", reader.Current.RemoteScanDescription.ScanNumber);
-                    Compare("rt", reader.Current.RemoteScanDescription.RetentionTime.TotalMinutes);
-                    Compare("IonizationPolarity", (int)reader.Current.RemoteScanDescription.IonizationPolarity);
-                    Compare("IndicatedDataType", (int)reader.Current.RemoteScanDescription.IndicatedDataType);
+                    WriteValue("Scannumber", reader.Current.RemoteScanDescription.ScanNumber);
+                    WriteValue("rt", reader.Current.RemoteScanDescription.RetentionTime.TotalMinutes);
+                    WriteValue("IonizationPolarity", (int)reader.Current.RemoteScanDescription.IonizationPolarity);
+                    WriteValue("IndicatedDataType", (int)reader.Current.RemoteScanDescription.IndicatedDataType);
                     // In legacy mode the point count of the single array is printed; otherwise the
                     // number of arrays is printed, normally 1.
                     var masses = legacy ? reader.Current.Masses[0].Length : reader.Current.Masses.Length;
                     var intensities = legacy ? reader.Current.Intensities[0].Length : reader.Current.Intensities.Length;
-                    Compare("Masses.Length", masses);
-                    Compare("Intensities.Length", intensities);
-                    Compare("PrecursorMz", reader.Current.RemoteScanDescription.PrecursorMz);
+                    WriteValue("Masses.Length", masses);
+                    WriteValue("Intensities.Length", intensities);
+                    WriteValue("PrecursorMz", reader.Current.RemoteScanDescription.PrecursorMz);
                     var percentComplete = reader.Current.RemoteScanDescription.PercentComplete;
                     // Progress is printed only when the rounded percentage rises.
                     if (percentComplete > lastPercentComplete)
@@ -62,9 +62,9 @@ namespace BrukerServiceCommon
             }
         }
 
-        static void Compare(string name, double edal)
+        static void WriteValue(string name, double value)
         {
-            Console.WriteLine("{0} edal:{1}", name, edal);
+            Console.WriteLine("{0} edal:{1}", name, value);
         }
     }
 }
