@@ -53,7 +53,6 @@ namespace BrukerServiceCommon
             // this match.
             if (ex.Message.Contains("[CompassDataImpl::ctor]")
                 && ex.Message.Contains("EDAL.MSAnalysisClass")
-                && ex.Message.Contains("EDAL.IMSAnalysis2")
                 && ex.Message.Contains("EDAL.IMSAnalysis2"))
                 return true;
 
