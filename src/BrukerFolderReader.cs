@@ -14,7 +14,7 @@ namespace BrukerServiceCommon
         readonly IBrukerDataReader reader;
         readonly IMzCalibrator calibrator;
 
-        public BrukerFolderReader(System.IO.FileSystemInfo file, IMzCalibrator calibrator, ProfiledOrCentroided expectedMsDataType)
+        public BrukerFolderReader(FileSystemInfo file, IMzCalibrator calibrator, ProfiledOrCentroided expectedMsDataType)
         {
             this.calibrator = calibrator;
             this.reader = new EdalReader(file, expectedMsDataType);

@@ -23,7 +23,7 @@ namespace BrukerServiceCommon
             // updates with 4 and then 6 give 4 and then 5.
             var updateFactor = 1 / range;
 
-            average = average * (1 - updateFactor) + value * (updateFactor);
+            average = average * (1 - updateFactor) + value * updateFactor;
             range = Math.Min(range + 1, maximumRange);
 
             return average;

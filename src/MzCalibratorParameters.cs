@@ -53,8 +53,8 @@ namespace BrukerServiceCommon
                 MzWindow = mzWindow,
                 CalibrationMz1 = calibrationMz1,
                 CalibrationMz2 = calibrationMz2,
-                CalibrationCharge1 = this.charge1,
-                CalibrationCharge2 = this.charge2
+                CalibrationCharge1 = charge1,
+                CalibrationCharge2 = charge2
             };
         }
 
